@@ -28,7 +28,8 @@ namespace hs_client_framework
                 {
                     int nTmp;
                     if (string.Equals(file.Extension, ".jpg", StringComparison.OrdinalIgnoreCase)
-                        && int.TryParse(Path.GetFileNameWithoutExtension(file.Name), NumberStyles.None, CultureInfo.InvariantCulture, out nTmp))
+                        && int.TryParse(Path.GetFileNameWithoutExtension(file.Name), NumberStyles.None, CultureInfo.InvariantCulture, out nTmp)
+                        && nTmp + file.Extension == file.Name)
                         picList[nTmp] = file.LastWriteTime;
                 }
             }
