@@ -515,7 +515,9 @@ namespace hs_client_quad_camarchiv
         {
             try
             {
-                if (_date != null)
+                // _key is the archive that answered; an answer for a camera that is no longer
+                // the current one is dropped, so its lists are not stored under the new camera.
+                if ((_date != null) && (_key == camList[aktCamImage].myArchID))
                 {
                     // The server lists are reversed here, so whatever order they arrive in, index
                     // 0 of myPicList and myDateList is the last entry sent; first, previous, next
