@@ -332,16 +332,16 @@ namespace hs_client_quad_camarchiv
                 // uses 0.5.
                 if (CQuadEnvironment._item.scaleCamera == 1)
                 {
-                    double xCamScale = (double)sizeW / (double)_width;
-                    double yCamScale = (double)sizeH / (double)_height;
+                    double xCamScale = sizeW / _width;
+                    double yCamScale = sizeH / _height;
 
                     camScaleW *= Math.Max(xCamScale, yCamScale);
                     camScaleH *= Math.Max(xCamScale, yCamScale);
                 }
                 else if (CQuadEnvironment._item.scaleCamera == 2)
                 {
-                    double xCamScale = (double)sizeW / (double)_width;
-                    double yCamScale = (double)sizeH / (double)_height;
+                    double xCamScale = sizeW / _width;
+                    double yCamScale = sizeH / _height;
                     camScaleW *= Math.Min(xCamScale, yCamScale);
                     camScaleH *= Math.Min(xCamScale, yCamScale);
                 }
