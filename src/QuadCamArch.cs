@@ -24,7 +24,7 @@ namespace hs_client_quad_camarchiv
         private Thread camThread = null;
         List<CQuadCameraArchiv> camList = null;
         private CQuadSubControl camControl = null;
-        private int aktCamImage = 0;
+        private int aktCam = 0;
         private int aktArchPic = 0;
 
         public int threadSession = 0;
@@ -192,10 +192,10 @@ namespace hs_client_quad_camarchiv
                 aktArchPic = 0;
                 if (camList.Count > 0)
                 {
-                    aktCamImage = 0;
+                    aktCam = 0;
                     // An out-of-range position falls back to the first camera instead of failing.
                     if ((_pos >= 0) && (_pos < camList.Count))
-                        aktCamImage = _pos;
+                        aktCam = _pos;
 
                     myCamCanvas = new Canvas();
                     myCamCanvas.SetValue(Canvas.TopProperty, 0.0);
@@ -235,9 +235,9 @@ namespace hs_client_quad_camarchiv
                         camControl = new CQuadSubControl();
                         myDisplay.Children.Add(camControl);
                         camControl.run(onLeftClick, onRightClick);
-                        camControl._leftActive = (aktCamImage > 0);
-                        camControl._rightActive = (aktCamImage < (camList.Count - 1));
-                        camControl._text = camList[aktCamImage].myTitel;
+                        camControl._leftActive = (aktCam > 0);
+                        camControl._rightActive = (aktCam < (camList.Count - 1));
+                        camControl._text = camList[aktCam].myTitel;
                     }
                 }
             }
@@ -266,7 +266,7 @@ namespace hs_client_quad_camarchiv
                 // Key 2 is the date display and is not handled. Next is limited by the length of
                 // myPicList, and "last" is limited by myDateList, so both lists are expected to
                 // have the same length.
-                if ((_key == 3) && (aktArchPic < camList[aktCamImage].myPicList.Length - 1))
+                if ((_key == 3) && (aktArchPic < camList[aktCam].myPicList.Length - 1))
                 {
                     aktArchPic++;
                     refreshCamPic();
@@ -374,9 +374,9 @@ namespace hs_client_quad_camarchiv
         {
             try
             {
-                if (aktCamImage > 0)
+                if (aktCam > 0)
                 {
-                    aktCamImage--;
+                    aktCam--;
                     setAktCam();
                 }
             }
@@ -389,9 +389,9 @@ namespace hs_client_quad_camarchiv
         {
             try
             {
-                if (aktCamImage < (camList.Count - 1))
+                if (aktCam < (camList.Count - 1))
                 {
-                    aktCamImage++;
+                    aktCam++;
                     setAktCam();
                 }
             }
@@ -402,9 +402,9 @@ namespace hs_client_quad_camarchiv
         }
         void setAktCam()
         {
-            camControl._leftActive = (aktCamImage > 0);
-            camControl._rightActive = (aktCamImage < (camList.Count - 1));
-            camControl._text = camList[aktCamImage].myTitel;
+            camControl._leftActive = (aktCam > 0);
+            camControl._rightActive = (aktCam < (camList.Count - 1));
+            camControl._text = camList[aktCam].myTitel;
 
             // Switching camera restarts at the first picture of the new camera's list.
             aktArchPic = 0;
@@ -509,7 +509,7 @@ namespace hs_client_quad_camarchiv
 
             // The canvas stays hidden until displayCam has drawn the first frame of the new list,
             // so no stale picture from the previous camera is shown.
-            CQuadEnvironment._item.getCamArchiv(camList[aktCamImage].myArchID, onCamArchivComplete);
+            CQuadEnvironment._item.getCamArchiv(camList[aktCam].myArchID, onCamArchivComplete);
         }
         public void onCamArchivComplete(int _key, string[] _date, string[] _id)
         {
@@ -517,18 +517,18 @@ namespace hs_client_quad_camarchiv
             {
                 // _key is the archive that answered; an answer for a camera that is no longer
                 // the current one is dropped, so its lists are not stored under the new camera.
-                if ((_date != null) && (_key == camList[aktCamImage].myArchID))
+                if ((_date != null) && (_key == camList[aktCam].myArchID))
                 {
                     // The server lists are reversed here, so whatever order they arrive in, index
                     // 0 of myPicList and myDateList is the last entry sent; first, previous, next
                     // and last all step through this reversed order. A failed id parse leaves 0 in
                     // that slot instead of throwing.
-                    camList[aktCamImage].myPicList = new int[_id.Length];
+                    camList[aktCam].myPicList = new int[_id.Length];
                     for (int i = 0; i < _id.Length; i++)
-                        Int32.TryParse(_id[_id.Length - 1 - i], out camList[aktCamImage].myPicList[i]);
-                    camList[aktCamImage].myDateList = new string[_date.Length];
+                        Int32.TryParse(_id[_id.Length - 1 - i], out camList[aktCam].myPicList[i]);
+                    camList[aktCam].myDateList = new string[_date.Length];
                     for (int i = 0; i < _date.Length; i++)
-                        camList[aktCamImage].myDateList[i] = _date[_date.Length - 1 - i];
+                        camList[aktCam].myDateList[i] = _date[_date.Length - 1 - i];
 
                     refreshCamPic();
                 }
@@ -545,14 +545,14 @@ namespace hs_client_quad_camarchiv
                 // Resolves the -1 set by the "last" command. With an empty list this stays -1, and
                 // the index access below throws into the catch.
                 if (aktArchPic < 0)
-                    aktArchPic = camList[aktCamImage].myDateList.Length - 1;
+                    aktArchPic = camList[aktCam].myDateList.Length - 1;
 
                 if (cmdBtnDataList[2] != null)
                 {
                     // The date string must be at least 14 digits, laid out as yyyyMMddHHmmss; for
                     // example "20240131235900" gives 31 Jan 2024 23:59:00. A shorter or
                     // non-numeric string throws, and the catch skips loading the picture.
-                    string tmp = camList[aktCamImage].myDateList[aktArchPic];
+                    string tmp = camList[aktCam].myDateList[aktArchPic];
                     DateTime dt = new DateTime(
                         int.Parse(tmp.Substring(0, 4)), int.Parse(tmp.Substring(4, 2)), int.Parse(tmp.Substring(6, 2)),
                             int.Parse(tmp.Substring(8, 2)), int.Parse(tmp.Substring(10, 2)), int.Parse(tmp.Substring(12, 2)));
@@ -560,7 +560,7 @@ namespace hs_client_quad_camarchiv
                     
                     if (myHint != null)
                     {
-                        myHint._text = (aktArchPic+1).ToString() + " / " + camList[aktCamImage].myPicList.Length.ToString();
+                        myHint._text = (aktArchPic+1).ToString() + " / " + camList[aktCam].myPicList.Length.ToString();
                     }
 
                     // Buttons 0 and 1 (first, previous) are disabled at index 0; buttons 3 and 4
@@ -569,12 +569,12 @@ namespace hs_client_quad_camarchiv
                     // reference is thrown.
                     cmdBtnList[0]._active = aktArchPic != 0;
                     cmdBtnList[1]._active = aktArchPic != 0;
-                    cmdBtnList[3]._active = aktArchPic != (camList[aktCamImage].myDateList.Length - 1);
-                    cmdBtnList[4]._active = aktArchPic != (camList[aktCamImage].myDateList.Length - 1);
+                    cmdBtnList[3]._active = aktArchPic != (camList[aktCam].myDateList.Length - 1);
+                    cmdBtnList[4]._active = aktArchPic != (camList[aktCam].myDateList.Length - 1);
                 }
 
-                Uri imageUrl = CQuadEnvironment._item.buildCamArchivPicUrl(camList[aktCamImage].myArchID, 
-                                                           camList[aktCamImage].myPicList[aktArchPic]);
+                Uri imageUrl = CQuadEnvironment._item.buildCamArchivPicUrl(camList[aktCam].myArchID, 
+                                                           camList[aktCam].myPicList[aktArchPic]);
                 // The decoder is built on the calling thread, and the frame is then handed to the
                 // image's dispatcher; IgnoreImageCache makes a picture with the same URL be
                 // fetched again.
