@@ -578,8 +578,8 @@ namespace hs_client_quad_camarchiv
                 // The decoder is built on the calling thread, and the frame is then handed to the
                 // image's dispatcher; IgnoreImageCache makes a picture with the same URL be
                 // fetched again.
-                JpegBitmapDecoder bmpFrm = new JpegBitmapDecoder(imageUrl, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.None);
-                camImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new dlgDisplayCam(displayCam), bmpFrm.Frames[0]);
+                JpegBitmapDecoder jpgDecoder = new JpegBitmapDecoder(imageUrl, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.None);
+                camImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new dlgDisplayCam(displayCam), jpgDecoder.Frames[0]);
             }
             catch (Exception exc)
             {
