@@ -104,14 +104,14 @@ namespace hs_client_quad_camarchiv
                         {
                             case "cmd_btn":
                                 {
-                                    string strTmp = xml.GetAttribute("pos");
-                                    if (strTmp != null)
+                                    string strPos = xml.GetAttribute("pos");
+                                    if (strPos != null)
                                     {
-                                        int nTmp = int.Parse(strTmp);
+                                        int nPos = int.Parse(strPos);
                                         // Positions are 1-based in the design data; values outside
                                         // 1 to 6 are ignored, while a non-numeric pos throws.
-                                        if ((nTmp >= 1) && (nTmp <= 6))                                            
-                                        cmdBtnDataList[nTmp - 1] = new CButtonData(xml);
+                                        if ((nPos >= 1) && (nPos <= 6))                                            
+                                        cmdBtnDataList[nPos - 1] = new CButtonData(xml);
                                     }
                                     break;
                                 }
@@ -552,10 +552,10 @@ namespace hs_client_quad_camarchiv
                     // The date string must be at least 14 digits, laid out as yyyyMMddHHmmss; for
                     // example "20240131235900" gives 31 Jan 2024 23:59:00. A shorter or
                     // non-numeric string throws, and the catch skips loading the picture.
-                    string tmp = camList[aktCam].myDateList[aktArchPic];
+                    string strDate = camList[aktCam].myDateList[aktArchPic];
                     DateTime dt = new DateTime(
-                        int.Parse(tmp.Substring(0, 4)), int.Parse(tmp.Substring(4, 2)), int.Parse(tmp.Substring(6, 2)),
-                            int.Parse(tmp.Substring(8, 2)), int.Parse(tmp.Substring(10, 2)), int.Parse(tmp.Substring(12, 2)));
+                        int.Parse(strDate.Substring(0, 4)), int.Parse(strDate.Substring(4, 2)), int.Parse(strDate.Substring(6, 2)),
+                            int.Parse(strDate.Substring(8, 2)), int.Parse(strDate.Substring(10, 2)), int.Parse(strDate.Substring(12, 2)));
                     cmdBtnList[2]._text = dt.ToString(myDateString) + " " + dt.ToString(myTimeString);
                     
                     if (myHint != null)

@@ -26,11 +26,11 @@ namespace hs_client_framework
             {
                 foreach (FileInfo file in dir.GetFiles())
                 {
-                    int nTmp;
+                    int nId;
                     if (string.Equals(file.Extension, ".jpg", StringComparison.OrdinalIgnoreCase)
-                        && int.TryParse(Path.GetFileNameWithoutExtension(file.Name), NumberStyles.None, CultureInfo.InvariantCulture, out nTmp)
-                        && nTmp + file.Extension == file.Name)
-                        picList[nTmp] = file.LastWriteTime;
+                        && int.TryParse(Path.GetFileNameWithoutExtension(file.Name), NumberStyles.None, CultureInfo.InvariantCulture, out nId)
+                        && nId + file.Extension == file.Name)
+                        picList[nId] = file.LastWriteTime;
                 }
             }
             List<string> date = new List<string>();

@@ -26,10 +26,10 @@ namespace hs_client_framework
         }
         protected static double readDouble(XmlReader _xml, string _name, double _default)
         {
-            string strTmp = _xml.GetAttribute(_name);
-            if (strTmp == null)
+            string strValue = _xml.GetAttribute(_name);
+            if (strValue == null)
                 return _default;
-            return double.Parse(strTmp, CultureInfo.InvariantCulture);
+            return double.Parse(strValue, CultureInfo.InvariantCulture);
         }
     }
 }
