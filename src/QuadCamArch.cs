@@ -110,7 +110,7 @@ namespace hs_client_quad_camarchiv
                                         int nPos = int.Parse(strPos);
                                         // Positions are 1-based in the design data; values outside
                                         // 1 to 6 are ignored, while a non-numeric pos throws.
-                                        if ((nPos >= 1) && (nPos <= 6))                                            
+                                        if ((nPos >= 1) && (nPos <= cmdBtnDataList.Length))                                            
                                         cmdBtnDataList[nPos - 1] = new CButtonData(xml);
                                     }
                                     break;
@@ -415,7 +415,7 @@ namespace hs_client_quad_camarchiv
         {
             try
             {
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < cmdBtnList.Length; i++)
                 {
                     if (cmdBtnList[i] != null)
                     {
