@@ -81,7 +81,7 @@ namespace hs_client_quad_camarchiv
         }
         public void onSetConfigState(bool _state)
         {
-            Grid setConfigWindow = new Grid();
+
         }
         public void onDesignData(byte[] _data)
         {
