@@ -443,7 +443,6 @@ namespace hs_client_quad_camarchiv
                             // Incrementing the session lets a running loader thread see that its
                             // session is stale.
                             threadSession++;
-                            camThread = null;
                         }
                         catch (Exception exc)
                         {
